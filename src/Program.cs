@@ -49,4 +49,15 @@ namespace BriteRio {
    return new IPEndPoint(ParseIpv4(parts[0]), port);
   }
  }
+ internal sealed class SetupFailure : Exception { internal SetupFailure(string message) : base(message) { } }
+ internal static class Program {
+  internal static string T(string zh, string en) { return Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName == "zh" ? zh : en; }
+  internal static int Main() {
+   try {
+    new JavaScriptSerializer().Deserialize<AccessConfig>(Console.In.ReadToEnd()).Validate();
+    Console.WriteLine(T("接入配置有效。", "The connection configuration is valid."));
+    return 0;
+   } catch (SetupFailure e) { Console.Error.WriteLine(e.Message); return 1; }
+  }
+ }
 }
